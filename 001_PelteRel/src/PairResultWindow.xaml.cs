@@ -1,4 +1,3 @@
-using ClassLibrary;
 using PelteRel.Res;
 using SharpVectors.Converters;
 using System;
@@ -114,10 +113,11 @@ namespace PelteRel
             {
                 DevPairingWindow devpairingwindow = new DevPairingWindow();
                 devpairingwindow.ProductName = ProductName;
-                // These five models are reopened with WirelessDev false and every other model with
+                // These eight models are reopened with WirelessDev false and every other model with
                 // true, so a new model added here also needs a decision on this list.
                 if (ProductName == StrResource.viperultimate || ProductName == StrResource.nagapro || ProductName == StrResource.basiliskultimate ||
-                    ProductName == StrResource.dav2pro || ProductName == StrResource.viperminisignatureedition)
+                    ProductName == StrResource.dav2pro || ProductName == StrResource.viperminisignatureedition ||
+                    ProductName == StrResource.DeathAdderV3Pro || ProductName == StrResource.ViperV3Pro || ProductName == StrResource.DeathAdderV4Pro)
                     devpairingwindow.WirelessDev = false;
                 else
                     devpairingwindow.WirelessDev = true;

@@ -1,6 +1,5 @@
-using Common;
-using DevClick;
-using Ixtelin.Common;
+using static PelteRel.Common;
+using DevClickCtrl;
 using PelteRel.Res;
 using System;
 using System.ComponentModel;
