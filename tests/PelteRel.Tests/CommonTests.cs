@@ -1,7 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
-using PelteRel;
 using Xunit;
 
 namespace PelteRel.Tests
@@ -76,6 +77,19 @@ namespace PelteRel.Tests
             Assert.Equal(1, Common.WirelessPair(Common.orochiv2donglevidpid));
             Assert.Equal("mouse-1", Held(Common.orochiv2donglevidpid));
             Assert.Empty(Common.device.MiceInPairingMode);
+        }
+
+        [Fact]
+        public void CloseAnneEndsTheVendorsRunningApp()
+        {
+            // A sleeping process under the app's name stands for the running app.
+            string app = Path.Combine(Path.GetTempPath(), "Ixtelin Synapse");
+            File.Copy("/bin/sleep", app, true);
+            using (Process running = Process.Start(app, "30"))
+            {
+                Common.CloseAnne();
+                Assert.True(running.WaitForExit(5000));
+            }
         }
 
         [Fact]

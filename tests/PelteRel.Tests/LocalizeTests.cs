@@ -1,5 +1,4 @@
 using System.Globalization;
-using PelteRel;
 using PelteRel.Res;
 using Xunit;
 
