@@ -275,27 +275,31 @@ namespace PelteRel
 
         private void CheckDetectedDeciveWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            // This runs on a pool thread. Each model key lands in exactly one of the two sets, and
-            // the sets are only read after RunWorkerCompleted.
-            _detectedDeciveNameList = new HashSet<string>();
-            _otherDeciveNameList = new HashSet<string>();
-
-            foreach (var temp in _allDevPIDInfo)
+            // This runs on a pool thread. Each model key lands in exactly one of the two sets. The
+            // lock keeps HandleDeviceListenerEvent, on the UI thread, out of the sets until the
+            // scan is done.
+            lock (_allDevPIDInfo)
             {
-                _devlistener.AddDevice(temp.Value.DonglePID);
+                _detectedDeciveNameList = new HashSet<string>();
+                _otherDeciveNameList = new HashSet<string>();
 
-                if (temp.Value.DevicePID.GetPID() != null)
+                foreach (var temp in _allDevPIDInfo)
                 {
-                    _devlistener.AddDevice(temp.Value.DevicePID);
-                }
+                    _devlistener.AddDevice(temp.Value.DonglePID);
 
-                if (IsExist(temp.Value.DonglePID) || IsExist(temp.Value.DevicePID))
-                {
-                    _detectedDeciveNameList.Add(temp.Key);
-                }
-                else
-                {
-                    _otherDeciveNameList.Add(temp.Key);
+                    if (temp.Value.DevicePID.GetPID() != null)
+                    {
+                        _devlistener.AddDevice(temp.Value.DevicePID);
+                    }
+
+                    if (IsExist(temp.Value.DonglePID) || IsExist(temp.Value.DevicePID))
+                    {
+                        _detectedDeciveNameList.Add(temp.Key);
+                    }
+                    else
+                    {
+                        _otherDeciveNameList.Add(temp.Key);
+                    }
                 }
             }
         }
@@ -468,48 +472,51 @@ namespace PelteRel
 
         private void HandleDeviceListenerEvent(object sender, DeviceListenerEvent e)
         {
-            if (e.IsConnected() == true)
+            lock (_allDevPIDInfo)
             {
-                // Arrivals are matched by PID alone. Unknown PIDs are ignored.
-                var pid = e.GetVidPid().GetPID();
-
-                if (_PIDtoNameDic.ContainsKey(pid) == true)
+                if (e.IsConnected() == true)
                 {
-                    var name = _PIDtoNameDic[pid];
+                    // Arrivals are matched by PID alone. Unknown PIDs are ignored.
+                    var pid = e.GetVidPid().GetPID();
 
-                    // Remove returns false when the model is already detected, so a dongle and a
-                    // mouse of the same model arriving together redraw the regions only once.
-                    if (_otherDeciveNameList.Remove(name) == true)
+                    if (_PIDtoNameDic.ContainsKey(pid) == true)
                     {
-                        _detectedDeciveNameList.Add(name);
-                        ShowUIByDeviceList();
+                        var name = _PIDtoNameDic[pid];
+
+                        // Remove returns false when the model is already detected, so a dongle and a
+                        // mouse of the same model arriving together redraw the regions only once.
+                        if (_otherDeciveNameList.Remove(name) == true)
+                        {
+                            _detectedDeciveNameList.Add(name);
+                            ShowUIByDeviceList();
+                        }
                     }
                 }
-            }
-            else
-            {
-                var pid = e.GetVidPid().GetPID();
-                if (_PIDtoNameDic.ContainsKey(pid) == true)
+                else
                 {
-                    var name = _PIDtoNameDic[pid];
-
-                    if (_allDevPIDInfo.ContainsKey(name) == true)
+                    var pid = e.GetVidPid().GetPID();
+                    if (_PIDtoNameDic.ContainsKey(pid) == true)
                     {
-                        // A model stays detected while either its dongle or its cabled mouse is
-                        // still present. For example, pulling the cable while the dongle stays in
-                        // leaves it in the detected region.
-                        bool isStillDetected = false;
-                        var vid_pids = _allDevPIDInfo[name];
-                        isStillDetected = isStillDetected || IsExist(vid_pids.DonglePID);
-                        if (vid_pids.DevicePID.GetPID() != null)
-                        {
-                            isStillDetected = isStillDetected || IsExist(vid_pids.DevicePID);
-                        }
+                        var name = _PIDtoNameDic[pid];
 
-                        if (isStillDetected == false && _detectedDeciveNameList.Remove(name) == true)
+                        if (_allDevPIDInfo.ContainsKey(name) == true)
                         {
-                            _otherDeciveNameList.Add(name);
-                            ShowUIByDeviceList();
+                            // A model stays detected while either its dongle or its cabled mouse is
+                            // still present. For example, pulling the cable while the dongle stays in
+                            // leaves it in the detected region.
+                            bool isStillDetected = false;
+                            var vid_pids = _allDevPIDInfo[name];
+                            isStillDetected = isStillDetected || IsExist(vid_pids.DonglePID);
+                            if (vid_pids.DevicePID.GetPID() != null)
+                            {
+                                isStillDetected = isStillDetected || IsExist(vid_pids.DevicePID);
+                            }
+
+                            if (isStillDetected == false && _detectedDeciveNameList.Remove(name) == true)
+                            {
+                                _otherDeciveNameList.Add(name);
+                                ShowUIByDeviceList();
+                            }
                         }
                     }
                 }

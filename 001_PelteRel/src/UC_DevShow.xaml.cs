@@ -26,8 +26,8 @@ namespace PelteRel
             set
             {
                 // The name is stored upper-cased, so the getter returns capitals, not the text
-                // passed in. Null throws here.
-                this._devProductName = value.ToUpper();
+                // passed in. Null clears it.
+                this._devProductName = value?.ToUpper();
                 this.label_devname.Text = this._devProductName;
             }
         }
@@ -57,9 +57,9 @@ namespace PelteRel
             set
             {
                 // Unlike the name, the original casing is kept and only the shown text is
-                // upper-cased. Null is stored, then throws at ToUpper.
+                // upper-cased. Null clears it.
                 this._description = value;
-                lb_description.Text = this._description.ToUpper();
+                lb_description.Text = this._description?.ToUpper();
             }
         }
     }

@@ -148,6 +148,12 @@ namespace PelteRel
                     step1image.Imagesource = new BitmapImage(new Uri("Wireless/orochiv2pairing.png", UriKind.Relative));
                     step1message.Text = StrResource.orichiv2pairingstep;
                 }
+                else if (ProductName == StrResource.DAV2X)
+                {
+                    step1image.IsSVG = false;
+                    step1image.Imagesource = new BitmapImage(new Uri("Wireless/DAV2Xpairing.png", UriKind.Relative));
+                    step1message.Text = StrResource.DAV2XEnterPairingMode;
+                }
                 else if (ProductName == StrResource.boomslang20thAnniversaryEdition)
                 {
                     step1image.IsSVG = false;

@@ -15,8 +15,8 @@ namespace DevClickCtrl
     public partial class UserControl1 : System.Windows.Controls.UserControl, INotifyPropertyChanged
     {
         /// <summary>
-        /// The change callback runs only when the value goes through the dependency-property system
-        /// (XAML, binding, style or SetValue). The CLR ProductName setter does not reach it. The ""
+        /// The change callback runs when the value goes through the dependency-property system
+        /// (XAML, binding, style, SetValue or the CLR ProductName setter). The ""
         /// default does not fire it, so the constructor's text stays.
         /// </summary>
         public static readonly DependencyProperty ProductNameProperty = DependencyProperty.Register("ProductName", typeof(string), typeof(UserControl1), new PropertyMetadata("", new PropertyChangedCallback(OnProductNameChanged)));
@@ -71,10 +71,11 @@ namespace DevClickCtrl
             get { return devproductname; }
             set
             {
+                // The value goes through the dependency-property system, so bindings and
+                // PropertyChanged follow and the callback shows it upper-cased. The getter still
+                // returns the value as given, which callers compare with the resource names.
+                SetValue(ProductNameProperty, value);
                 devproductname = value;
-                // This shows the value as given, while the constructor and the dependency-property
-                // callback upper-case it.
-                devname.Text = devproductname;
             }
         }
 
@@ -92,9 +93,9 @@ namespace DevClickCtrl
 
         private void OnProductNameChanged(DependencyPropertyChangedEventArgs e)
         {
-            // A null new value throws here because ToString is called on it.
-            devproductname = e.NewValue.ToString().ToUpper();
-            devname.Text = e.NewValue.ToString().ToUpper();
+            // A null new value clears the name.
+            devproductname = e.NewValue?.ToString().ToUpper();
+            devname.Text = e.NewValue?.ToString().ToUpper();
         }
 
         private void OnDevImageSourceChanged(DependencyPropertyChangedEventArgs e)
@@ -114,8 +115,8 @@ namespace DevClickCtrl
             get { return _description; }
             set {
                 _description = value;
-                // Setting null throws when ToUpper is called.
-                lb_description.Text = _description.ToUpper();
+                // Setting null clears the description.
+                lb_description.Text = _description?.ToUpper();
             }
         }
 
