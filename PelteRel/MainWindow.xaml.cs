@@ -327,7 +327,7 @@ namespace PelteRel
         {
             // VID and PID strings are parsed as hexadecimal, for example "00A1" gives 161.
             // Convert.ToUInt32 throws FormatException on text that is not hex.
-            return Common.device.IsExist(Convert.ToUInt32(vidPid.GetVID(), 16), Convert.ToUInt32(vidPid.GetPID(), 16), null, 0);
+            return Common.device.IsExist(Convert.ToUInt32(vidPid.GetVID(), 16), Convert.ToUInt32(vidPid.GetPID(), 16), null, Common.DeviceType.VENDOR);
         }
 
         private void RefreshDeviceRegion()
