@@ -356,12 +356,12 @@ namespace PelteRel
                 uc_devshow.Height = 200;
                 uc_devshow.Width = 290;
 
-                var name = temp.Value;
-                if (name != null)
+                var info = temp.Value;
+                if (info != null)
                 {
-                    uc_devshow.DevProductName = name.Name;
-                    uc_devshow.DevImageSource = new BitmapImage(new Uri(name.ImageSource, UriKind.Relative));
-                    uc_devshow.Description = name.Description;
+                    uc_devshow.DevProductName = info.Name;
+                    uc_devshow.DevImageSource = new BitmapImage(new Uri(info.ImageSource, UriKind.Relative));
+                    uc_devshow.Description = info.Description;
                 }
                 // Four tiles per row. For example, index 5 goes to row 5 / 4 = 1 in the second
                 // slot. Each row is its own horizontal StackPanel, and the 220 row height leaves
@@ -406,14 +406,13 @@ namespace PelteRel
                     uc_Dev.Height = 200;
                     uc_Dev.Width = 290;
 
-                    var name = info;
-                    if (name != null)
+                    if (info != null)
                     {
-                        uc_Dev.ProductName = name.Name;
-                        uc_Dev.DevImageSource = new BitmapImage(new Uri(name.ImageSource, UriKind.Relative));
+                        uc_Dev.ProductName = info.Name;
+                        uc_Dev.DevImageSource = new BitmapImage(new Uri(info.ImageSource, UriKind.Relative));
                         // The match is on the localized display name, so only the DeathAdder V3
                         // Pro tile gets a description.
-                        if (name.Name == Res.StrResource.DeathAdderV3Pro)
+                        if (info.Name == Res.StrResource.DeathAdderV3Pro)
                         {
                             uc_Dev.Description = Res.StrResource.dav3proDescription;
                         }

@@ -357,7 +357,7 @@ namespace PelteRel
             }
             else if (ProductName == StrResource.DeathAdderV3Pro)
             {
-                this.lb_Description.Content = $@"{StrResource.dav3proDescription}".ToUpper();
+                this.lb_Description.Content = StrResource.dav3proDescription.ToUpper();
                 ConfigureWiredUI(DongleType.HyperPolling);
                 donglevidpid = Common.DeathAdderV3Pro_Dongle_Vidpid;
                 mousevidpid = Common.DeathAdderV3Pro_Mouse_Vidpid;
@@ -553,7 +553,7 @@ namespace PelteRel
             }
             else
             {
-                GuideMessage.Content = $"{StrResource.followsteppair}";
+                GuideMessage.Content = StrResource.followsteppair;
             }
 
             // The picture order must match the order updateui uses for step1/step2 completion
